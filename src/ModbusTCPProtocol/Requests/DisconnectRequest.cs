@@ -27,7 +27,7 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
 		}
 
 
-		public override object[] DecodeFromNativeFormat(byte[] response)
+		public override object[] DecodeNativeFormat(byte[] response)
 		{
 			return new object[] {currentConnectionId};
 		}

@@ -22,6 +22,11 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
 
         }
 
+        protected ReadParameter(string requestId, IKernel kernel, ModbusTCPProtocol protocol)
+            : base(requestId, kernel, protocol)
+        {
+        }
+
         public override string EncodeInPS3Format(object[] arguments)
         {
             string connexionId = Utilities.ConvertIntoString(arguments[0]);
