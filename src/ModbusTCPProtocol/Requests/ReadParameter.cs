@@ -29,7 +29,7 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
 
         public override string EncodeInPS3Format(object[] arguments)
         {
-            string connexionId = Utilities.ConvertIntoString(arguments[0]);
+            string connectionId = Utilities.ConvertIntoString(arguments[0]);
             UInt16 startAddress = Utilities.ConvertIntoUShort(arguments[1]);
             UInt16 numberOfPoints = Utilities.ConvertIntoUShort(arguments[2]);
             int timeOut = Utilities.ConvertIntoInt(arguments[3]);
@@ -37,7 +37,7 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
             StringBuilder sb = new StringBuilder();
             XmlWriter w = Writing.CreateXmlWriter(true, true, sb);
             Writing.StartBuffer(w, "MBReadHoldingRegistersRequest", null, new KeyValuePair<string, string>[0]);
-            w.WriteAttributeString("connectionId", connexionId);
+            w.WriteAttributeString("connectionId", connectionId);
             w.WriteAttributeString("startAddress", startAddress.ToString());
             w.WriteAttributeString("quantity", numberOfPoints.ToString());
             w.WriteAttributeString("timeOut", timeOut.ToString());
@@ -90,14 +90,14 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
                 result = new object[2];
                 UInt16 bytesReceived = (UInt16)response[2];
                 byte[] value = new byte[bytesReceived];
-                int responsePositon = 3;
+                int responsePosition = 3;
 
                 int i = 0;
                 while (i < bytesReceived)
                 {
-                    value[i] = response[responsePositon];
+                    value[i] = response[responsePosition];
                     i++;
-                    responsePositon++;
+                    responsePosition++;
                 }
 
                 string str = Utilities.ConvertBytesTabToStringHex(value);
