@@ -30,7 +30,7 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
 
         public override object[] DecodeNativeFormat(byte[] response)
         {
-            object[] result = null;
+            object[] result;
 
             if (response[1] == READ_REQUEST_ID)
             {

@@ -83,12 +83,12 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
         public override object[] DecodeNativeFormat(byte[] response)
         {
             byte tag = response[1];
-            object[] result = null;
+            object[] result;
 
             if (tag == REQUEST_CODE)
             {
                 result = new object[2];
-                UInt16 bytesReceived = (UInt16)response[2];
+                UInt16 bytesReceived = response[2];
                 byte[] value = new byte[bytesReceived];
                 int responsePosition = 3;
 
@@ -100,10 +100,8 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
                     responsePosition++;
                 }
 
-                string str = Utilities.ConvertBytesTabToStringHex(value);
-
                 result[0] = currentConnectionId;
-                result[1] = str;
+                result[1] = Utilities.ConvertBytesTabToStringHex(value);
             }
             else
             {
