@@ -8,7 +8,7 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
     internal class ConnectRequest : SimpleRequestFoMB
     {
         private const string REQUEST_ID = "Connect";
-        private const byte READ_REQUEST_ID = 3;
+        private const byte READ_REQUEST_CODE = 3;
         private string currentConnectionId;
         private byte currentModbusUnitId;
         private string currentIpAddress;
@@ -25,14 +25,14 @@ namespace RENLAVO.ModbusTCPProtocol.Requests
             currentConnectionId = Guid.NewGuid().ToString();
             currentModbusUnitId = Utilities.ConvertIntoByte(arguments[0]);
 
-            return new byte[] { currentModbusUnitId, READ_REQUEST_ID, 0, 0, 0, 1 };
+            return new byte[] { currentModbusUnitId, READ_REQUEST_CODE, 0, 0, 0, 1 };
         }
 
         public override object[] DecodeNativeFormat(byte[] response)
         {
             object[] result;
 
-            if (response[1] == READ_REQUEST_ID)
+            if (response[1] == READ_REQUEST_CODE)
             {
                 mbProtocol.AddConnectionId(currentConnectionId, currentIpAddress, currentTcpPort, currentModbusUnitId);
                 result = new object[] { currentConnectionId };
