@@ -1,7 +1,6 @@
 using System;
 using System.Xml;
 using ArchitectureLayer.Architecture;
-using Tools.Xml;
 
 namespace RENLAVO.ModbusTCPProtocol.Requests
 {

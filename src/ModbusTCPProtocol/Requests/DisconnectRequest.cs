@@ -1,7 +1,5 @@
 using ArchitectureLayer.Architecture;
 using System.Xml;
-using Tools.Xml;
-using Error;
 
 namespace RENLAVO.ModbusTCPProtocol.Requests
 {
